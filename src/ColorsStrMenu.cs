@@ -98,9 +98,9 @@ namespace GasDispenserStationTelemetric
         public void SetWhiteColor(ToolStripMenuItem item)
         {
             item.ForeColor = Color.White;
-            foreach (ToolStripMenuItem item2 in item.DropDownItems)
+            foreach (ToolStripMenuItem subItem in item.DropDownItems)
             {
-                SetWhiteColor(item2);
+                SetWhiteColor(subItem);
             }
         }
     }

@@ -13,25 +13,25 @@ namespace GasDispenserStationTelemetric
         /// </summary>
         public static Bitmap CombineBitmap(IEnumerable<string> files)
         {
-            List<Bitmap> list = new List<Bitmap>();
+            List<Bitmap> images = new List<Bitmap>();
             Bitmap bitmap = null;
             try
             {
-                int num = 0;
-                int num2 = 0;
+                int width = 0;
+                int height = 0;
                 foreach (string file in files)
                 {
-                    Bitmap bitmap2 = new Bitmap(file);
-                    num += bitmap2.Width;
-                    num2 = ((bitmap2.Height > num2) ? bitmap2.Height : num2);
-                    list.Add(bitmap2);
+                    Bitmap image = new Bitmap(file);
+                    width += image.Width;
+                    height = image.Height > height ? image.Height : height;
+                    images.Add(image);
                 }
-                bitmap = new Bitmap(num, num2);
+                bitmap = new Bitmap(width, height);
                 using (Graphics graphics = Graphics.FromImage(bitmap))
                 {
                     graphics.Clear(Color.Transparent);
                     int offset = 0;
-                    foreach (Bitmap item in list)
+                    foreach (Bitmap item in images)
                     {
                         // The explicit rectangle draws each image at its pixel size whatever its
                         // DPI.
@@ -52,9 +52,9 @@ namespace GasDispenserStationTelemetric
             finally
             {
                 // Runs on success and failure alike, so only the result outlives the call.
-                foreach (Bitmap item2 in list)
+                foreach (Bitmap item in images)
                 {
-                    item2.Dispose();
+                    item.Dispose();
                 }
             }
         }
