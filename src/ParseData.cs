@@ -68,21 +68,21 @@ namespace GasDispenserStationTelemetric
             // The order and scaling differ from the SUMkg totals. Register 0x19 is the low word
             // and 0x1a the high word of the whole part, and only the low byte of 0x1b is added as
             // hundredths. For example, 0x19=5, 0x1a=0, 0x1b=25 gives 5.25.
-            long DataHighAlong = GlVars.bitField[0x19];
-            long DataMidleAlong = GlVars.bitField[0x1a];
-            long DataLowAlong = GlVars.bitField[0x1b];
+            long DataLowWordA = GlVars.bitField[0x19];
+            long DataHighWordA = GlVars.bitField[0x1a];
+            long DataHundredthsA = GlVars.bitField[0x1b];
             // The mask and the multiply here use long arithmetic because the operands were
             // declared long.
-            decimal valueAlong = Convert.ToDecimal((DataHighAlong & 0xffff) | ((DataMidleAlong & 0xffff) * 65536));
-            decimal valueAshort = (Convert.ToDecimal(DataLowAlong & 0xff));
+            decimal valueAlong = Convert.ToDecimal((DataLowWordA & 0xffff) | ((DataHighWordA & 0xffff) * 65536));
+            decimal valueAshort = (Convert.ToDecimal(DataHundredthsA & 0xff));
             decimal valueAfloat = valueAlong + (valueAshort / 100);
             GlVars.SUMnm3_A = String.Format("{0:N2}", valueAfloat);
 
-            long DataHighBlong = GlVars.bitField[0x1c];
-            long DataMidleBlong = GlVars.bitField[0x1d];
-            long DataLowBlong = GlVars.bitField[0x1e];
-            decimal valueBlong = Convert.ToDecimal((DataHighBlong & 0xffff) | ((DataMidleBlong & 0xffff) * 65536));
-            decimal valueBshort = (Convert.ToDecimal(DataLowBlong & 0xff));
+            long DataLowWordB = GlVars.bitField[0x1c];
+            long DataHighWordB = GlVars.bitField[0x1d];
+            long DataHundredthsB = GlVars.bitField[0x1e];
+            decimal valueBlong = Convert.ToDecimal((DataLowWordB & 0xffff) | ((DataHighWordB & 0xffff) * 65536));
+            decimal valueBshort = (Convert.ToDecimal(DataHundredthsB & 0xff));
             decimal valueBfloat = valueBlong + (valueBshort / 100);
             GlVars.SUMnm3_B = String.Format("{0:N2}", valueBfloat);
 
@@ -104,16 +104,16 @@ namespace GasDispenserStationTelemetric
 
             // These expressions use int arithmetic. A high word of 0x8000 or more overflows the
             // multiply by 65536 and gives a negative value.
-            decimal dataD_A = (Convert.ToDecimal(((GlVars.bitField[0x25] & 0xffff) | ((GlVars.bitField[0x26] & 0xffff) * 65536)))) / 100;
-            GlVars.Volume_A = String.Format("{0:0.00}", dataD_A);
-            decimal dataD_B = (Convert.ToDecimal(((GlVars.bitField[0x27] & 0xffff) | ((GlVars.bitField[0x28] & 0xffff) * 65536)))) / 100;
-            GlVars.Volume_B = String.Format("{0:0.00}", dataD_B);
+            decimal volume_A = (Convert.ToDecimal(((GlVars.bitField[0x25] & 0xffff) | ((GlVars.bitField[0x26] & 0xffff) * 65536)))) / 100;
+            GlVars.Volume_A = String.Format("{0:0.00}", volume_A);
+            decimal volume_B = (Convert.ToDecimal(((GlVars.bitField[0x27] & 0xffff) | ((GlVars.bitField[0x28] & 0xffff) * 65536)))) / 100;
+            GlVars.Volume_B = String.Format("{0:0.00}", volume_B);
             // Each amount is the price times that nozzle's dose volume, for example 25.00 × 10.50
             // = 262.50. It is recomputed on every pass, not cached.
-            decimal dataS_A = price * dataD_A;
-            GlVars.Amount_A = String.Format("{0:0.00}", dataS_A);
-            decimal dataS_B = price * dataD_B;
-            GlVars.Amount_B = String.Format("{0:0.00}", dataS_B);
+            decimal amount_A = price * volume_A;
+            GlVars.Amount_A = String.Format("{0:0.00}", amount_A);
+            decimal amount_B = price * volume_B;
+            GlVars.Amount_B = String.Format("{0:0.00}", amount_B);
 
             parseDataRegisterSTATUS(GlVars.bitField[0x29]);
         }
