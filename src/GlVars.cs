@@ -20,7 +20,7 @@ namespace GasDispenserStationTelemetric
 
         public static string IPAddress = "192.168.0.55";
         public static string Port = "2222";
-        public static int PeriodModBasTCP = 500;
+        public static int PeriodModBusTCP = 500;
 
         public static bool buttonSetEnabled = true;
         public static bool buttonReSetEnabled = false;

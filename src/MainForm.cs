@@ -60,7 +60,7 @@ namespace GasDispenserStationTelemetric
             Controls.Add(menuStrip);
 
             showStatus();
-            timerModBus.Interval = GlVars.PeriodModBasTCP;
+            timerModBus.Interval = GlVars.PeriodModBusTCP;
             timerModBus.Tick += timerModBus_Tick;
             timerModBus.Start();
         }
